@@ -4,6 +4,10 @@ using Nova.Message.Common;
 namespace GammaCoreProcess
 {
     /// <summary>
+    /// Handler raised when a read of receiving-card parameters begins, before any result is known.
+    /// </summary>
+    public delegate void BeginReadSBParametersEventHandler(object sender, BeginReadScanBoardParametersArgs e);
+    /// <summary>
     /// Request to read one scan board, located by serial port, sender, port and board index.
     /// </summary>
     public class BeginReadScanBoardParametersArgs : EventArgs

@@ -20,7 +20,6 @@ using Nova.LCT.GigabitSystem.LS9935Caculater;
 using Nova.LCT.GigabitSystem.LS9926Caculater;
 using Nova.LCT.GigabitSystem.LS9930Caculater;
 using Nova.LCT.GigabitSystem.SupperDisplayConstruct;
-using Nova.LCT.GigabitSystem.SystemLogCtrl;
 using System.IO;
 
 #endregion
@@ -170,7 +169,7 @@ namespace GammaCoreProcess
             // all succeed. Anything else goes to the failure path at the bottom, whatever step it
             // came from.
             if (e.Request.PackResult == PackageResults.Success &&
-                e.Request.CommResult == CommResults.Success &&
+                e.Request.CommResult == CommResults.Ok &&
                 e.Request.AckCode == 0)
             {
                 if (e.Request.Tag == "ReadRedGammaTable")

@@ -1,0 +1,252 @@
+// Stand-in for the outside SDK's chip data (Nova.LCT.GigabitSystem.ChipDataClass and the namespaces
+// below it, ...ChipMaker, ...ProtocolEnum, ...Log and the LS99xx calculators): the LS chips' data
+// blocks, the chip interfaces and property objects, what the library knows of each chip, and the log.
+using System;
+using System.Diagnostics;
+using Nova.LCT.GigabitSystem.ChipDataClass;
+using Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface;
+using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.Common.Gamma;
+using Nova.LCT.GigabitSystem.ProtocolEnum;
+
+namespace Nova.LCT.GigabitSystem.ProtocolEnum
+{
+    /// <summary>How the module decodes its scan lines.</summary>
+    public enum DecodeType
+    {
+        Normal,
+        Decoder138
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.Log
+{
+    public static class SystemLogCtrl
+    {
+        public static void Error(string message)
+        {
+            Trace.WriteLine(message, "Error");
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.ChipDataClass
+{
+    /// <summary>The PM data and gamma table that an LS chip keeps.</summary>
+    public class LSChipData : ICloneable
+    {
+        public const int PmDataLength = 0x800;
+
+        public byte[] PmData { get; set; } = new byte[PmDataLength];
+        public byte[] GameTable { get; set; } = new byte[512];
+
+        public object Clone()
+        {
+            LSChipData clone = (LSChipData)MemberwiseClone();
+            clone.PmData = (byte[])PmData.Clone();
+            clone.GameTable = (byte[])GameTable.Clone();
+            return clone;
+        }
+
+        public void CopyTo(LSChipData target)
+        {
+            Array.Copy(PmData, target.PmData, PmData.Length);
+            Array.Copy(GameTable, target.GameTable, GameTable.Length);
+        }
+    }
+
+    public class LS9918Data : LSChipData
+    {
+        public int GammaMaxValue { get; set; }
+        public int GammaStartValue { get; set; }
+        public double GammaShift { get; set; }
+    }
+
+    public class LS9960Data : LSChipData
+    {
+        public int MaxGamaValue { get; set; }
+        public int MinGamaValue { get; set; }
+        public double GammaStepupLength { get; set; }
+    }
+
+    public class LS9929Data : LSChipData
+    {
+    }
+
+    public class LS9935Data : LSChipData
+    {
+    }
+
+    public class LS9926Data : LSChipData
+    {
+    }
+
+    public class LS9930Data : LSChipData
+    {
+    }
+
+    /// <summary>Works out an LS chip's configuration over a copy of its data block.</summary>
+    public abstract class LSSpecialParamterCaculate
+    {
+        protected abstract LSChipData ChipData { get; }
+
+        public void ReadParamaters(bool isFromDevice, DecodeType decodeType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UpdateNovaPortPhase(int physicalDataGroupNum)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void Initailize(bool isDefault)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UpdateParamaters(bool isToData)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.LS9929Caculater
+{
+    public class LS9929SpecialParamterCaculate : LSSpecialParamterCaculate
+    {
+        public LS9929Data ls9929Data;
+
+        protected override LSChipData ChipData
+        {
+            get { return ls9929Data; }
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.LS9935Caculater
+{
+    public class LS9935SpecialParamterCaculate : LSSpecialParamterCaculate
+    {
+        public LS9935Data ls9935Data;
+
+        protected override LSChipData ChipData
+        {
+            get { return ls9935Data; }
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.LS9926Caculater
+{
+    public class LS9926SpecialParamterCaculate : LSSpecialParamterCaculate
+    {
+        public LS9926Data ls9926Data;
+
+        protected override LSChipData ChipData
+        {
+            get { return ls9926Data; }
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.LS9930Caculater
+{
+    public class LS9930SpecialParamterCaculate : LSSpecialParamterCaculate
+    {
+        public LS9930Data ls9930Data;
+
+        protected override LSChipData ChipData
+        {
+            get { return ls9930Data; }
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface
+{
+    public interface IChipScannerConfigData
+    {
+        /// <summary>Writes the board's red, green or blue table (red when neither flag is set) to
+        /// the file and returns its path.</summary>
+        string GetGammaTableCreateFile(bool isGreen, bool isBlue, string fileName, ScanBoardProperty scanBoardProp);
+    }
+
+    /// <summary>A chip that reads its PM data from a register of the receiving card.</summary>
+    public interface ILSChipParamRegistor
+    {
+        int ReadPMDataLen { get; }
+        uint ReadPMDataRegisterAddr { get; }
+        void FromLSChipPMDataBytes(byte[] data, DecodeType decodeType);
+        void RefreshScanBoardProperty(ref ScanBoardProperty scanBoardProp);
+    }
+
+    /// <summary>A chip with a special register group.</summary>
+    public interface ISpecialGroupRegistor
+    {
+        void FromSpecialGroupBytes(byte[] data);
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipRegisterFilter
+{
+    /// <summary>Property object of an LS chip that reads its PM data by register.</summary>
+    public class LSChipRegisterProperty : ILSChipParamRegistor, ISpecialGroupRegistor
+    {
+        public LSChipRegisterProperty(ChipType chipType)
+        {
+            ChipType = chipType;
+        }
+
+        public ChipType ChipType { get; }
+
+        public int ReadPMDataLen
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        public uint ReadPMDataRegisterAddr
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        public void FromLSChipPMDataBytes(byte[] data, DecodeType decodeType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void RefreshScanBoardProperty(ref ScanBoardProperty scanBoardProp)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void FromSpecialGroupBytes(byte[] data)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
+
+namespace Nova.LCT.GigabitSystem.ChipMaker
+{
+    public class ChipInfo
+    {
+        public string ChipName { get; set; }
+        public bool IsAutoGamma { get; set; }
+        public GammaModel GammaAlgorithmModel { get; set; }
+    }
+
+    public static class ChipDataMaker
+    {
+        public static ChipInfo GetChipInfo(ChipType chipType)
+        {
+            throw new NotImplementedException();
+        }
+
+        public static object GetChipScannerConfigDataBase(ChipType chipType, string chipLibVersion)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
