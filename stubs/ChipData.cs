@@ -3,6 +3,7 @@
 // blocks, the chip interfaces and property objects, what the library knows of each chip, and the log.
 using System;
 using System.Diagnostics;
+using System.IO;
 using Nova.LCT.GigabitSystem.ChipDataClass;
 using Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface;
 using Nova.LCT.GigabitSystem.Common;
@@ -237,16 +238,42 @@ namespace Nova.LCT.GigabitSystem.ChipMaker
         public GammaModel GammaAlgorithmModel { get; set; }
     }
 
+    /// <summary>What the library knows of a few chips; null for the rest.</summary>
     public static class ChipDataMaker
     {
         public static ChipInfo GetChipInfo(ChipType chipType)
         {
-            throw new NotImplementedException();
+            switch (chipType)
+            {
+                case ChipType.Chip_AutoGamma:
+                    return new ChipInfo { ChipName = chipType.ToString(), IsAutoGamma = true, GammaAlgorithmModel = GammaModel.Curve };
+                case ChipType.Chip_DiscreteCurve:
+                case ChipType.Chip_LS9918:
+                case ChipType.Chip_LS9960:
+                case ChipType.Chip_LS9929:
+                case ChipType.Chip_LS9935:
+                case ChipType.Chip_LS9926:
+                case ChipType.Chip_LS9930:
+                    return new ChipInfo { ChipName = chipType.ToString(), GammaAlgorithmModel = GammaModel.DiscreteCurve };
+                default:
+                    return null;
+            }
         }
 
+        /// <summary>The config data of an auto-gamma chip, which keeps its own table; null for other chips.</summary>
         public static object GetChipScannerConfigDataBase(ChipType chipType, string chipLibVersion)
         {
-            throw new NotImplementedException();
+            return chipType == ChipType.Chip_AutoGamma ? new AutoGammaChipConfigData() : null;
+        }
+
+        private class AutoGammaChipConfigData : IChipScannerConfigData
+        {
+            public string GetGammaTableCreateFile(bool isGreen, bool isBlue, string fileName, ScanBoardProperty scanBoardProp)
+            {
+                File.WriteAllBytes(fileName, isBlue ? scanBoardProp.BlueGammaTable
+                    : isGreen ? scanBoardProp.GreenGammaTable : scanBoardProp.RedGammaTable);
+                return fileName;
+            }
         }
     }
 }

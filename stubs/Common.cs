@@ -2,6 +2,7 @@
 // enums, fixed values, the screen's port addresses and the gamma table helpers.
 using System;
 using System.IO;
+using Nova.LCT.Common.Gamma;
 
 namespace Nova.LCT.GigabitSystem.Common
 {
@@ -101,7 +102,7 @@ namespace Nova.LCT.GigabitSystem.Common
     {
         public static ChipEffectiveType GetChipEffectiveType(ChipType chipType)
         {
-            throw new NotImplementedException();
+            return chipType == ChipType.Chip_LowEffective ? ChipEffectiveType.LowEffective : ChipEffectiveType.HighEffective;
         }
 
         public static bool CheckExtendGammaIsValid(byte[] extendGammaTable)
@@ -110,16 +111,23 @@ namespace Nova.LCT.GigabitSystem.Common
         }
     }
 
+    /// <summary>A table as a card holds it: each value a 16-bit little-endian word.</summary>
     public static class GammaTableInfo
     {
         public static byte[] GetGammaTableValue(int[] gammaArray)
         {
-            throw new NotImplementedException();
+            byte[] table = new byte[gammaArray.Length * 2];
+            for (int i = 0; i < gammaArray.Length; i++)
+            {
+                table[2 * i] = (byte)gammaArray[i];
+                table[2 * i + 1] = (byte)(gammaArray[i] >> 8);
+            }
+            return table;
         }
 
         public static int[] GetGammaIntArray(string fileName)
         {
-            throw new NotImplementedException();
+            return new GammaCommon().GetGammaTable(File.ReadAllBytes(fileName));
         }
     }
 }
