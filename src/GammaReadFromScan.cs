@@ -116,9 +116,9 @@ namespace GammaCoreProcess
             Array.Copy(gammaData, 0, _redGammaTable, 0, gammaAddr.GammaTableAddrLen);
             Array.Copy(gammaData, gammaAddr.GammaTableAddrLen, _greenGammaTable, 0, gammaAddr.GammaTableAddrLen);
             Array.Copy(gammaData, gammaAddr.GammaTableAddrLen * 2, _blueGammaTable, 0, gammaAddr.GammaTableAddrLen);
-            // The conversion is chosen by the multimode high-depth flag alone. A light-table
-            // source that reaches this method with that flag set is still converted as TBS.
-            if (_isMultimodeHighDepth)
+            // The conversion uses the same test that picked the addresses: TBS tables for a
+            // multimode high-depth display unless the source is the light table.
+            if (_isMultimodeHighDepth && _gammaSource != GammaSource.LightTableGamma)
             {
                 gammaTable = GetTBSGammaTable();
             }

@@ -922,8 +922,7 @@ namespace GammaCoreProcess
 
         /// <summary>
         /// 10-bit tables for receiving cards. The 22-bit flag comes before the event handlers in
-        /// this builder's argument list. All three colours default to the tag "SendScanRedGamma",
-        /// so their log lines look alike.
+        /// this builder's argument list. Each colour defaults to its own method name as its tag.
         /// </summary>
         private void Send10BitScanRedGamma(string portName, byte senderIndex, byte portIndex, string fileName,
             BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler CompleteRequestEvent, bool isOpen22Bit,
@@ -931,7 +930,7 @@ namespace GammaCoreProcess
         {
             if (string.IsNullOrEmpty(TAG))
             {
-                TAG = "SendScanRedGamma";
+                TAG = "Send10BitScanRedGamma";
             }
             PackageRequestWriteFile packageRequestWriteFile =
                 TGProtocolParser.Set10BitRedGammaTable(portName, senderIndex, portIndex,
@@ -946,7 +945,7 @@ namespace GammaCoreProcess
         {
             if (string.IsNullOrEmpty(TAG))
             {
-                TAG = "SendScanRedGamma";
+                TAG = "Send10BitScanGreenGamma";
             }
             PackageRequestWriteFile packageRequestWriteFile =
                 TGProtocolParser.Set10BitGreenGammaTable(portName, senderIndex, portIndex,
@@ -961,7 +960,7 @@ namespace GammaCoreProcess
         {
             if (string.IsNullOrEmpty(TAG))
             {
-                TAG = "SendScanRedGamma";
+                TAG = "Send10BitScanBlueGamma";
             }
             PackageRequestWriteFile packageRequestWriteFile =
                 TGProtocolParser.Set10BitBlueGammaTable(portName, senderIndex, portIndex,

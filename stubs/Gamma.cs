@@ -2,7 +2,14 @@
 // curve and the conversions of the tables read back from the cards.
 //
 // Table layouts, all little-endian:
-// - plain (8-bit receiving-card and 12-bit sending-card tables): one 16-bit word per entry.
+// - plain (8-bit receiving-card and 12-bit sending-card tables): one 16-bit word per entry;
+// - 10-bit receiving card: one 32-bit word per entry, of which the low 16 bits count with 22-bit
+//   mode off and the low 22 bits with it on;
+// - 10-bit sending card: 4096 16-bit words, each of the 1024 entries standing in four words in a
+//   row (the card's 12-bit input steps), so every fourth word is an entry;
+// - TBS: one 32-bit word per entry;
+// - 8-bit with 22-bit mode on: the low 16 bits of each entry in the base table, the bits above in
+//   the extended table, each a plain table.
 using System;
 
 namespace Nova.LCT.Common.Gamma
@@ -35,32 +42,47 @@ namespace Nova.LCT.Common.Gamma
     {
         public int[] GetGammaTable(byte[] data)
         {
-            int[] table = new int[data.Length / 2];
-            for (int i = 0; i < table.Length; i++)
-            {
-                table[i] = data[2 * i] | (data[2 * i + 1] << 8);
-            }
-            return table;
+            return Words(data, 2, 1);
         }
 
         public int[] GetBit10ScanGammaTable(byte[] data, bool is22BitEnable)
         {
-            throw new NotImplementedException();
+            int mask = is22BitEnable ? 0x3FFFFF : 0xFFFF;
+            return Array.ConvertAll(Words(data, 4, 1), value => value & mask);
         }
 
         public int[] GetBit10SenderGammaTable(byte[] data)
         {
-            throw new NotImplementedException();
+            return Words(data, 2, 4);
         }
 
         public int[] GetTBSGammaTable(byte[] data)
         {
-            throw new NotImplementedException();
+            return Words(data, 4, 1);
         }
 
         public int[] GetMegeBit8GammaTable(int[] baseTable, int[] extendTable)
         {
-            throw new NotImplementedException();
+            int[] table = new int[baseTable.Length];
+            for (int i = 0; i < table.Length; i++)
+            {
+                table[i] = baseTable[i] | (extendTable[i] << 16);
+            }
+            return table;
+        }
+
+        /// <summary>Every stride-th little-endian word of wordBytes bytes.</summary>
+        private static int[] Words(byte[] data, int wordBytes, int stride)
+        {
+            int[] table = new int[data.Length / (wordBytes * stride)];
+            for (int i = 0; i < table.Length; i++)
+            {
+                for (int b = 0; b < wordBytes; b++)
+                {
+                    table[i] |= data[i * wordBytes * stride + b] << (8 * b);
+                }
+            }
+            return table;
         }
     }
 

@@ -1,8 +1,10 @@
 // Stand-in for the outside SDK's protocol layer (Nova.Equipment.Protocol.TGProtocol, LCT.DataManager,
 // LCT.Utils.Models): the request builders and reply parsers, the synchronous reads and the
 // receiving card's address map.
-using System;
+using System.Threading;
 using LCT.Utils.Models;
+using Nova.IO.Port;
+using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.Message.Client;
 using Nova.Message.Common;
 
@@ -35,18 +37,35 @@ namespace LCT.DataManager
 {
     public static class TGDataManager
     {
+        /// <summary>Reads through the proxy and waits for the reply: the bytes, or null on failure.</summary>
         public static class MarsDataSend
         {
             public static byte[] ReceiveCommandByScanner(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBdPost,
                 int addr, string tag, int length)
             {
-                throw new NotImplementedException();
+                return Receive(serverProxy, scanBdPost, 1, addr, tag, length);
             }
 
             public static byte[] ReceiveCommandBySender(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBdPost,
                 int addr, string tag, int length)
             {
-                throw new NotImplementedException();
+                return Receive(serverProxy, scanBdPost, 0, addr, tag, length);
+            }
+
+            private static byte[] Receive(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBdPost, byte deviceType,
+                int addr, string tag, int length)
+            {
+                using (ManualResetEvent done = new ManualResetEvent(false))
+                {
+                    PackageRequestReadData request = new PackageRequestReadData(scanBdPost.SelectedPortName, 254,
+                        (byte)scanBdPost.SenderIndex, deviceType, (byte)scanBdPost.PortIndex, (ushort)scanBdPost.ScanBdIndex,
+                        (ushort)(addr >> 16), (ushort)addr, 0, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, tag, length, null,
+                        (sender, e) => done.Set());
+                    serverProxy.SendRequestReadData(request);
+                    bool isOK = done.WaitOne(request.Timeout) && request.PackResult == PackageResults.Success &&
+                                request.CommResult == CommResults.Ok && request.AckCode == 0;
+                    return isOK ? request.Data : null;
+                }
             }
         }
 

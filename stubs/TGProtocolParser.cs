@@ -1,142 +1,245 @@
-// Stand-in for the outside SDK's protocol builders and parsers (Nova.Equipment.Protocol.TGProtocol).
+// Stand-in for the outside SDK's protocol builders and parsers (Nova.Equipment.Protocol.TGProtocol):
+// each builder makes the request for one table or register at its own address (see the stand-in
+// server's top comment), so that what is written reads back from the same place.
 using System;
 using Nova.Message.Common;
+using static LCT.DataManager.TGDataManager;
 
 namespace Nova.Equipment.Protocol.TGProtocol
 {
+    /// <summary>
+    /// isRetry asks the server to resend after a failed link; the stand-in's link does not fail,
+    /// so it goes unused. addrOffset is added to the table's address.
+    /// </summary>
     public static class TGProtocolParser
     {
-        public static PackageRequestWriteFile SetSender_RedGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        private const uint REG_GAMMA_VALUE = 0x02000100;
+        private const uint REG_LOW_GRAY_PULL = 0x02000101;
+        private const uint REG_LOW_GRAY_PULL_NEW = 0x02000102;
+        private const uint REG_SENDER_12BIT_GAMMA_VALUE = 0x02000200;
+        private const uint REG_SENDER_10BIT_GAMMA_VALUE = 0x02000201;
+
+        public static PackageRequestWriteFile SetSender_RedGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return SenderFile(portName, senderIndex, 0x0E000000, timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetSender_GreenGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return SenderFile(portName, senderIndex, 0x0E100000, timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetSender_BlueGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return SenderFile(portName, senderIndex, 0x0E200000, timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetSender_Red10GammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return SenderFile(portName, senderIndex, 0x0E002000, timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetSender_Green10GammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return SenderFile(portName, senderIndex, 0x0E102000, timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetSender_Blue10GammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return SenderFile(portName, senderIndex, 0x0E202000, timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
+        {
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenGammaBase_R_Addr : AddressMappingScanner.Scanner_GammaBase_R_Addr;
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, fileName, addrOffset,
+                beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
+        {
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenGammaBase_G_Addr : AddressMappingScanner.Scanner_GammaBase_G_Addr;
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, fileName, addrOffset,
+                beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
+        {
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenGammaBase_B_Addr : AddressMappingScanner.Scanner_GammaBase_B_Addr;
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, fileName, addrOffset,
+                beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetExtendRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
+        {
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, AddressMappingScanner.Scanner_XbitOpenGammaBase_REx_Addr,
+                timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetExtendGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
+        {
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, AddressMappingScanner.Scanner_XbitOpenGammaBase_GEx_Addr,
+                timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile SetExtendBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
+        {
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, AddressMappingScanner.Scanner_XbitOpenGammaBase_BEx_Addr,
+                timeout, tag, fileName, addrOffset, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile Set10BitRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset, bool is22Bit,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenBit10GammaBase_R_Addr : AddressMappingScanner.Scanner_Bit10GammaBase_R_Addr;
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, fileName, addrOffset,
+                beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile Set10BitGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset, bool is22Bit,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenBit10GammaBase_G_Addr : AddressMappingScanner.Scanner_Bit10GammaBase_G_Addr;
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, fileName, addrOffset,
+                beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteFile Set10BitBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, string fileName, int addrOffset, bool is22Bit,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenBit10GammaBase_B_Addr : AddressMappingScanner.Scanner_Bit10GammaBase_B_Addr;
+            return ScannerFile(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, fileName, addrOffset,
+                beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteData SetSender_12bitGammaValue(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            byte gammaValue, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteData(portName, senderIndex, true, 0, 0, REG_SENDER_12BIT_GAMMA_VALUE, timeout, tag,
+                new[] { gammaValue }, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteData SetSender_10bitGammaValue(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
+            byte gammaValue, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteData(portName, senderIndex, true, 0, 0, REG_SENDER_10BIT_GAMMA_VALUE, timeout, tag,
+                new[] { gammaValue }, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteData SetGamma(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, int gammaValue, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteData(portName, senderIndex, false, portIndex, scanBoardIndex, REG_GAMMA_VALUE, timeout,
+                tag, new[] { (byte)gammaValue }, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteData SetLowGrayPull(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, byte data, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteData(portName, senderIndex, false, portIndex, scanBoardIndex, REG_LOW_GRAY_PULL, timeout,
+                tag, new[] { data }, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestWriteData SetLowGrayPullNew(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, bool isRetry, byte data, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteData(portName, senderIndex, false, portIndex, scanBoardIndex, REG_LOW_GRAY_PULL_NEW, timeout,
+                tag, new[] { data }, beginRequestEvent, completeRequestEvent);
+        }
+
+        public static PackageRequestReadFile ReadRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
             throw new NotImplementedException();
         }
 
-        public static PackageRequestWriteFile SetSender_GreenGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        public static PackageRequestReadFile ReadGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
             throw new NotImplementedException();
         }
 
-        public static PackageRequestWriteFile SetSender_BlueGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        public static PackageRequestReadFile ReadBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
             throw new NotImplementedException();
         }
 
-        public static PackageRequestWriteFile SetSender_Red10GammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        public static PackageRequestReadFile ReadExtendRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
             throw new NotImplementedException();
         }
 
-        public static PackageRequestWriteFile SetSender_Green10GammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        public static PackageRequestReadFile ReadExtendGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
             throw new NotImplementedException();
         }
 
-        public static PackageRequestWriteFile SetSender_Blue10GammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        public static PackageRequestReadFile ReadExtendBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
             throw new NotImplementedException();
         }
 
-        public static PackageRequestWriteFile SetRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile SetGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile SetBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile SetExtendRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile SetExtendGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile SetExtendBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile Set10BitRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, bool is22Bit, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile Set10BitGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, bool is22Bit, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteFile Set10BitBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, string fileName, int addrOffset, bool is22Bit, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteData SetSender_12bitGammaValue(string portName, byte senderIndex, int timeout, string tag, bool isRetry, byte gammaValue, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteData SetSender_10bitGammaValue(string portName, byte senderIndex, int timeout, string tag, bool isRetry, byte gammaValue, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteData SetGamma(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, int gammaValue, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteData SetLowGrayPull(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, byte data, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestWriteData SetLowGrayPullNew(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, bool isRetry, byte data, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadFile ReadRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, string localFilePath, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadFile ReadGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, string localFilePath, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadFile ReadBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, string localFilePath, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadFile ReadExtendRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, string localFilePath, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadFile ReadExtendGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, string localFilePath, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadFile ReadExtendBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, string localFilePath, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
-        {
-            throw new NotImplementedException();
-        }
-
-        public static PackageRequestReadData ReadScanner_DMPM(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex, int timeout, string tag, int dataLength, BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        public static PackageRequestReadData ReadScanner_DMPM(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
+            int timeout, string tag, int dataLength,
+            BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
         {
             throw new NotImplementedException();
         }
@@ -174,6 +277,22 @@ namespace Nova.Equipment.Protocol.TGProtocol
         public static bool ParseOnePackageSBParameters(PackageRequestReadData request, out byte[] data)
         {
             throw new NotImplementedException();
+        }
+
+        private static PackageRequestWriteFile SenderFile(string portName, byte senderIndex, uint addr, int timeout,
+            string tag, string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
+            CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteFile(portName, senderIndex, true, 0, 0, addr + (uint)addrOffset, timeout, tag,
+                fileName, beginRequestEvent, completeRequestEvent);
+        }
+
+        private static PackageRequestWriteFile ScannerFile(string portName, byte senderIndex, byte portIndex,
+            ushort scanBoardIndex, int addr, int timeout, string tag, string fileName, int addrOffset,
+            BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestWriteFile(portName, senderIndex, false, portIndex, scanBoardIndex,
+                (uint)(addr + addrOffset), timeout, tag, fileName, beginRequestEvent, completeRequestEvent);
         }
     }
 }
