@@ -26,11 +26,12 @@ using System.IO;
 
 namespace GammaCoreProcess
 {
-    internal class ReadScanBoardParameters
+    public class ReadScanBoardParameters
     {
         public event BeginReadSBParametersEventHandler BeginReadScanBoardParamtersEvent;
         public event CompleteReadSBParametersEventHandler CompleteScanBoardParamtersEvent;
         readonly ILCTServerBaseProxy _serverProxy;
+        readonly ILEDDisplayInfo _screenInfo;
 
         /// <summary>
         /// Counts finished callbacks and picks the next entry of the read list when a read fails.
@@ -77,6 +78,7 @@ namespace GammaCoreProcess
         {
             _serverProxy = serverProxy;
             _portName = commPortName;
+            _screenInfo = screenInfo;
             _IsNeedReadGammaTable = IsNeedReadGammaTable;
         }
 
@@ -84,8 +86,31 @@ namespace GammaCoreProcess
         {
             _serverProxy = serverProxy;
             _portName = commPortName;
+            _screenInfo = screenInfo;
             _IsOpen22Bit = isOpen22Bit;
             _IsNeedReadGammaTable = IsNeedReadGammaTable;
+        }
+
+        /// <summary>
+        /// Starts the read: card 0 of each port entry of the screen goes on the read list, and the
+        /// listener of BeginReadScanBoardParamtersEvent is asked to read the first. When a read
+        /// fails, the failure path asks for the next.
+        /// </summary>
+        public void ReadParamters()
+        {
+            List<ScreenPortAddrInfo> portAddrInfoList;
+            _screenInfo.GetScreenPortAddrInfo(out portAddrInfoList);
+            _readParamtersList.Clear();
+            foreach (ScreenPortAddrInfo portAddrInfo in portAddrInfoList)
+            {
+                _readParamtersList.Add(new ScanBoardAddrInfo { SenderAddr = portAddrInfo.SenderIndex, PortAddr = portAddrInfo.PortIndex, ScanBoardAddr = 0 });
+            }
+            _curReadParametersIndex = 1;
+            if (_readParamtersList.Count > 0 && BeginReadScanBoardParamtersEvent != null)
+            {
+                BeginReadScanBoardParamtersEvent(this, new BeginReadScanBoardParametersArgs(_portName, _readParamtersList[0].SenderAddr,
+                                                                                            _readParamtersList[0].PortAddr, _readParamtersList[0].ScanBoardAddr, ReadOneScanBoardParamtersComplete));
+            }
         }
 
         private void ReadScanBoardGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
@@ -552,8 +577,8 @@ namespace GammaCoreProcess
             else
             {
                 // Failure path. If queued boards remain, it asks the listener to start reading the
-                // next one. Otherwise it reports completion, still with true, using whatever has
-                // been gathered so far.
+                // next one. Otherwise it reports completion with false, using whatever has been
+                // gathered so far.
                 if (_curReadParametersIndex < _readParamtersList.Count)
                 {
                     if (BeginReadScanBoardParamtersEvent != null)
@@ -574,7 +599,7 @@ namespace GammaCoreProcess
                         {
                             _requestData = e.Request;
                         }
-                        CompleteScanBoardParamtersEvent(this, new ReadScanBoardParametersCompleteArgs(true, _requestData, _scanBdProperty, _redGammaTable, _greenGammaTable, _blueGammaTable, _extendRedGammaTable, _extendGreenGammaTable, _extendBlueGammaTable));
+                        CompleteScanBoardParamtersEvent(this, new ReadScanBoardParametersCompleteArgs(false, _requestData, _scanBdProperty, _redGammaTable, _greenGammaTable, _blueGammaTable, _extendRedGammaTable, _extendGreenGammaTable, _extendBlueGammaTable));
                     }
                 }
             }

@@ -86,29 +86,44 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass
     {
     }
 
-    /// <summary>Works out an LS chip's configuration over a copy of its data block.</summary>
+    /// <summary>
+    /// Works out an LS chip's configuration over a copy of its data block. The stand-in keeps the
+    /// chip's registers as its PM data, with the module's decode type in register 0 and the port
+    /// phase (the module's data groups) in register 1.
+    /// </summary>
     public abstract class LSSpecialParamterCaculate
     {
+        private byte[] _registers;
+
         protected abstract LSChipData ChipData { get; }
 
         public void ReadParamaters(bool isFromDevice, DecodeType decodeType)
         {
-            throw new NotImplementedException();
+            _registers = (byte[])ChipData.PmData.Clone();
+            _registers[0] = (byte)decodeType;
         }
 
         public void UpdateNovaPortPhase(int physicalDataGroupNum)
         {
-            throw new NotImplementedException();
+            _registers[1] = (byte)physicalDataGroupNum;
         }
 
+        /// <summary>With isDefault, every register but the decode type and the phase goes back to 0.</summary>
         public void Initailize(bool isDefault)
         {
-            throw new NotImplementedException();
+            if (isDefault)
+            {
+                Array.Clear(_registers, 2, _registers.Length - 2);
+            }
         }
 
+        /// <summary>With isToData, the registers go back to the data block's PM data.</summary>
         public void UpdateParamaters(bool isToData)
         {
-            throw new NotImplementedException();
+            if (isToData)
+            {
+                Array.Copy(_registers, ChipData.PmData, _registers.Length);
+            }
         }
     }
 }
@@ -192,9 +207,15 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipInterface
 
 namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipRegisterFilter
 {
-    /// <summary>Property object of an LS chip that reads its PM data by register.</summary>
+    /// <summary>
+    /// Property object of an LS chip that reads its PM data by register (0x02300000 on the
+    /// receiving card) and has a special register group. The stand-in's PM bytes do not depend on
+    /// the decode type.
+    /// </summary>
     public class LSChipRegisterProperty : ILSChipParamRegistor, ISpecialGroupRegistor
     {
+        private byte[] _pmData = new byte[0];
+
         public LSChipRegisterProperty(ChipType chipType)
         {
             ChipType = chipType;
@@ -202,29 +223,36 @@ namespace Nova.LCT.GigabitSystem.ChipDataClass.ChipRegisterFilter
 
         public ChipType ChipType { get; }
 
+        /// <summary>The special register group last read.</summary>
+        public byte[] SpecialGroupData { get; private set; }
+
         public int ReadPMDataLen
         {
-            get { throw new NotImplementedException(); }
+            get { return LSChipData.PmDataLength; }
         }
 
         public uint ReadPMDataRegisterAddr
         {
-            get { throw new NotImplementedException(); }
+            get { return 0x02300000; }
         }
 
         public void FromLSChipPMDataBytes(byte[] data, DecodeType decodeType)
         {
-            throw new NotImplementedException();
+            _pmData = data;
         }
 
+        /// <summary>Puts the PM data read into the board's data block for this chip.</summary>
         public void RefreshScanBoardProperty(ref ScanBoardProperty scanBoardProp)
         {
-            throw new NotImplementedException();
+            LSChipData chipData = ChipType == ChipType.Chip_LS9929 ? scanBoardProp.LS9929Data
+                : ChipType == ChipType.Chip_LS9935 ? scanBoardProp.LS9935Data
+                : ChipType == ChipType.Chip_LS9926 ? (LSChipData)scanBoardProp.LS9926Data : scanBoardProp.LS9930Data;
+            Array.Copy(_pmData, chipData.PmData, Math.Min(_pmData.Length, chipData.PmData.Length));
         }
 
         public void FromSpecialGroupBytes(byte[] data)
         {
-            throw new NotImplementedException();
+            SpecialGroupData = data;
         }
     }
 }

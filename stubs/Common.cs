@@ -105,9 +105,12 @@ namespace Nova.LCT.GigabitSystem.Common
             return chipType == ChipType.Chip_LowEffective ? ChipEffectiveType.LowEffective : ChipEffectiveType.HighEffective;
         }
 
+        /// <summary>An extended table holds the bits of each 22-bit entry above the low 16: 256
+        /// words, each below 64.</summary>
         public static bool CheckExtendGammaIsValid(byte[] extendGammaTable)
         {
-            throw new NotImplementedException();
+            return extendGammaTable.Length == 512 &&
+                   Array.TrueForAll(new GammaCommon().GetGammaTable(extendGammaTable), value => value < 64);
         }
     }
 

@@ -29,8 +29,10 @@ namespace Nova.LCT.Message.Client
     ///
     /// Registers, on the receiving card unless said: scan-board parameters at 0x02000000, 16
     /// bytes (layout at the top of ScanBoardProperty.cs); gamma value 0x02000100; low-grey slope
-    /// 0x02000101, its new form 0x02000102; on the sending card, 12-bit gamma value 0x02000200
-    /// and 10-bit 0x02000201. Tables: TGDataManager.AddressMappingScanner on the receiving card;
+    /// 0x02000101, its new form 0x02000102; LS9960 PM data 0x02100000, the second PM block
+    /// 0x02200000, the register chips' PM data 0x02300000 and their special register group
+    /// 0x02400000, 0x800 bytes each; on the sending card, 12-bit gamma value 0x02000200 and
+    /// 10-bit 0x02000201. Tables: TGDataManager.AddressMappingScanner on the receiving card;
     /// 12-bit R, G, B at 0x0E000000, 0x0E100000, 0x0E200000 and 10-bit at 0x0E002000,
     /// 0x0E102000, 0x0E202000 on the sending card, 8192 bytes each.
     ///

@@ -1,7 +1,17 @@
 // Stand-in for the outside SDK's receiving-card parameters (Nova.LCT.GigabitSystem.Common):
 // plain data with the card's 512-byte red, green and blue gamma tables and the LS chips' blocks.
-using System;
+//
+// The parameter block that FromArray decodes, 16 bytes, little-endian:
+//   0-1  driver chip (ChipType)         2  decode type (DecodeType)   3  gamma value, ten times the gamma
+//   4    flags: bit 0 22-bit mode, bit 1 18-bit mode, bit 2 18-bit gamma V2, bit 3 low-effective gamma
+//        set, bit 4 the chip type says high or low effective, bit 5 high-effective chip
+//   5    grey depth   6  gamma depth   7-8  max gamma value   9  start grey   10  step
+//   11-14 low-grey compensation with 22-bit on and off, low-grey grade with 22-bit on and off
+//   15   physical data groups
+// The LS chips that read their PM data by register (LS9929, LS9935, LS9926, LS9930) get a
+// property object in ChipPropey.
 using Nova.LCT.GigabitSystem.ChipDataClass;
+using Nova.LCT.GigabitSystem.ChipDataClass.ChipRegisterFilter;
 using Nova.LCT.GigabitSystem.ProtocolEnum;
 
 namespace Nova.LCT.GigabitSystem.Common
@@ -63,7 +73,29 @@ namespace Nova.LCT.GigabitSystem.Common
 
         public void FromArray(byte[] data)
         {
-            throw new NotImplementedException();
+            ChipType chipType = (ChipType)(data[0] | (data[1] << 8));
+            StandardLedModuleProp.DriverChipType = chipType;
+            StandardLedModuleProp.DecType = (DecodeType)data[2];
+            GammaValue = data[3];
+            Enable22BitModel = (data[4] & 0x01) != 0;
+            Enable18BitModel = (data[4] & 0x02) != 0;
+            IsSupport18BitGammaV2 = (data[4] & 0x04) != 0;
+            IsSetLowEffectGamma = (data[4] & 0x08) != 0;
+            IsSupportIC = (data[4] & 0x10) != 0;
+            IsHighIC = (data[4] & 0x20) != 0;
+            GrayDepth = data[5];
+            GammaDepth = data[6];
+            MaxGammaValue = data[7] | (data[8] << 8);
+            AshValue = data[9];
+            StepValue = data[10];
+            LowPayXbitOpen = data[11];
+            LowPayXbitClose = data[12];
+            LowGrayXbitOpen = data[13];
+            LowGrayXbitClose = data[14];
+            PhysicalDataGroupNum = data[15];
+            bool isRegisterChip = chipType == ChipType.Chip_LS9929 || chipType == ChipType.Chip_LS9935 ||
+                                  chipType == ChipType.Chip_LS9926 || chipType == ChipType.Chip_LS9930;
+            ChipPropey = isRegisterChip ? new LSChipRegisterProperty(chipType) : null;
         }
     }
 }

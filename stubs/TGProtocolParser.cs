@@ -1,7 +1,7 @@
 // Stand-in for the outside SDK's protocol builders and parsers (Nova.Equipment.Protocol.TGProtocol):
 // each builder makes the request for one table or register at its own address (see the stand-in
 // server's top comment), so that what is written reads back from the same place.
-using System;
+using Nova.IO.Port;
 using Nova.Message.Common;
 using static LCT.DataManager.TGDataManager;
 
@@ -9,7 +9,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
 {
     /// <summary>
     /// isRetry asks the server to resend after a failed link; the stand-in's link does not fail,
-    /// so it goes unused. addrOffset is added to the table's address.
+    /// so it goes unused. addrOffset is added to the table's address. A parser gives the reply
+    /// and says whether the request came back whole.
     /// </summary>
     public static class TGProtocolParser
     {
@@ -18,6 +19,9 @@ namespace Nova.Equipment.Protocol.TGProtocol
         private const uint REG_LOW_GRAY_PULL_NEW = 0x02000102;
         private const uint REG_SENDER_12BIT_GAMMA_VALUE = 0x02000200;
         private const uint REG_SENDER_10BIT_GAMMA_VALUE = 0x02000201;
+        private const uint REG_PM9960 = 0x02100000;
+        /// <summary>Replies longer than this come in several packages.</summary>
+        private const int PACKAGE_LENGTH = 256;
 
         public static PackageRequestWriteFile SetSender_RedGammaTable(string portName, byte senderIndex, int timeout, string tag, bool isRetry,
             string fileName, int addrOffset, BeginPackageRequestEventHandler beginRequestEvent,
@@ -193,7 +197,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
-            throw new NotImplementedException();
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenGammaBase_R_Addr : AddressMappingScanner.Scanner_GammaBase_R_Addr;
+            return ScannerTable(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, localFilePath, beginRequestEvent, completeRequestEvent);
         }
 
         public static PackageRequestReadFile ReadGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
@@ -201,7 +206,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
-            throw new NotImplementedException();
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenGammaBase_G_Addr : AddressMappingScanner.Scanner_GammaBase_G_Addr;
+            return ScannerTable(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, localFilePath, beginRequestEvent, completeRequestEvent);
         }
 
         public static PackageRequestReadFile ReadBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
@@ -209,7 +215,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
-            throw new NotImplementedException();
+            int addr = is22Bit ? AddressMappingScanner.Scanner_XbitOpenGammaBase_B_Addr : AddressMappingScanner.Scanner_GammaBase_B_Addr;
+            return ScannerTable(portName, senderIndex, portIndex, scanBoardIndex, addr, timeout, tag, localFilePath, beginRequestEvent, completeRequestEvent);
         }
 
         public static PackageRequestReadFile ReadExtendRedGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
@@ -217,7 +224,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
-            throw new NotImplementedException();
+            return ScannerTable(portName, senderIndex, portIndex, scanBoardIndex, AddressMappingScanner.Scanner_XbitOpenGammaBase_REx_Addr, timeout,
+                tag, localFilePath, beginRequestEvent, completeRequestEvent);
         }
 
         public static PackageRequestReadFile ReadExtendGreenGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
@@ -225,7 +233,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
-            throw new NotImplementedException();
+            return ScannerTable(portName, senderIndex, portIndex, scanBoardIndex, AddressMappingScanner.Scanner_XbitOpenGammaBase_GEx_Addr, timeout,
+                tag, localFilePath, beginRequestEvent, completeRequestEvent);
         }
 
         public static PackageRequestReadFile ReadExtendBlueGammaTable(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
@@ -233,7 +242,8 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent, bool is22Bit)
         {
-            throw new NotImplementedException();
+            return ScannerTable(portName, senderIndex, portIndex, scanBoardIndex, AddressMappingScanner.Scanner_XbitOpenGammaBase_BEx_Addr, timeout,
+                tag, localFilePath, beginRequestEvent, completeRequestEvent);
         }
 
         public static PackageRequestReadData ReadScanner_DMPM(string portName, byte senderIndex, byte portIndex, ushort scanBoardIndex,
@@ -241,42 +251,61 @@ namespace Nova.Equipment.Protocol.TGProtocol
             BeginPackageRequestEventHandler beginRequestEvent,
             CompletePackageRequestEventHandler completeRequestEvent)
         {
-            throw new NotImplementedException();
+            return new PackageRequestReadData(portName, 254, senderIndex, 1, portIndex, scanBoardIndex, (ushort)(REG_PM9960 >> 16),
+                (ushort)(REG_PM9960 & 0xFFFF), 0, timeout, tag, dataLength, beginRequestEvent, completeRequestEvent);
         }
 
         public static bool ParseRedGammaTable(PackageRequestReadFile request, out string localFilePath)
         {
-            throw new NotImplementedException();
+            return ParseTableFile(request, out localFilePath);
         }
 
         public static bool ParseExtendRedGammaTable(PackageRequestReadFile request, out string localFilePath)
         {
-            throw new NotImplementedException();
+            return ParseTableFile(request, out localFilePath);
         }
 
         public static bool ParseExtendGreenGammaTable(PackageRequestReadFile request, out string localFilePath)
         {
-            throw new NotImplementedException();
+            return ParseTableFile(request, out localFilePath);
         }
 
         public static bool ParseExtendBlueGammaTable(PackageRequestReadFile request, out string localFilePath)
         {
-            throw new NotImplementedException();
+            return ParseTableFile(request, out localFilePath);
         }
 
         public static bool ParseScanner_DMPM(PackageRequestReadData request, out byte[] data, out int packagesRecv)
         {
-            throw new NotImplementedException();
+            packagesRecv = request.Data == null ? 0 : (request.Data.Length + PACKAGE_LENGTH - 1) / PACKAGE_LENGTH;
+            return ParseOnePackageSBParameters(request, out data);
         }
 
         public static bool ParseScanner_DMSecond(PackageRequestReadData request, out byte[] data, out int packagesRecv)
         {
-            throw new NotImplementedException();
+            packagesRecv = request.Data == null ? 0 : (request.Data.Length + PACKAGE_LENGTH - 1) / PACKAGE_LENGTH;
+            return ParseOnePackageSBParameters(request, out data);
         }
 
         public static bool ParseOnePackageSBParameters(PackageRequestReadData request, out byte[] data)
         {
-            throw new NotImplementedException();
+            data = request.Data;
+            return request.CommResult == CommResults.Ok && data != null && data.Length == request.DataLength;
+        }
+
+        private static PackageRequestReadFile ScannerTable(string portName, byte senderIndex, byte portIndex,
+            ushort scanBoardIndex, int addr, int timeout, string tag, string localFilePath,
+            BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler completeRequestEvent)
+        {
+            return new PackageRequestReadFile(portName, senderIndex, false, portIndex, scanBoardIndex, (uint)addr,
+                AddressMappingScanner.Scanner_Gamma_8Bit_Len, timeout, tag, localFilePath, beginRequestEvent,
+                completeRequestEvent);
+        }
+
+        private static bool ParseTableFile(PackageRequestReadFile request, out string localFilePath)
+        {
+            localFilePath = request.LocalFilePath;
+            return request.CommResult == CommResults.Ok;
         }
 
         private static PackageRequestWriteFile SenderFile(string portName, byte senderIndex, uint addr, int timeout,
