@@ -9,8 +9,9 @@ namespace Nova.Equipment.Protocol.TGProtocol
 {
     /// <summary>
     /// isRetry asks the server to resend after a failed link; the stand-in's link does not fail,
-    /// so it goes unused. addrOffset is added to the table's address. A parser gives the reply
-    /// and says whether the request came back whole.
+    /// so it goes unused. addrOffset is added to the table's address. The extended tables have
+    /// one address whatever the 22-bit switch. A parser gives the reply and says whether the
+    /// request came back whole.
     /// </summary>
     public static class TGProtocolParser
     {
@@ -283,8 +284,7 @@ namespace Nova.Equipment.Protocol.TGProtocol
 
         public static bool ParseScanner_DMSecond(PackageRequestReadData request, out byte[] data, out int packagesRecv)
         {
-            packagesRecv = request.Data == null ? 0 : (request.Data.Length + PACKAGE_LENGTH - 1) / PACKAGE_LENGTH;
-            return ParseOnePackageSBParameters(request, out data);
+            return ParseScanner_DMPM(request, out data, out packagesRecv);
         }
 
         public static bool ParseOnePackageSBParameters(PackageRequestReadData request, out byte[] data)

@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LCT.DataManager;
 using Nova.LCT.Common.Gamma;
 using Nova.LCT.GigabitSystem.Common;
+using Nova.LCT.GigabitSystem.SupperDisplayConstruct;
 using Nova.LCT.Message.Client;
 using Nova.Message.Common;
 using Xunit;
@@ -223,10 +225,7 @@ namespace GammaCoreProcess.Tests
         public void SendGamma_LeavesOutPortsWithNoAddresses()
         {
             TestScreen screen = new TestScreen();
-            screen.Display.LedInfoDic["COM4"] = new System.Collections.Generic.List<Nova.LCT.GigabitSystem.SupperDisplayConstruct.ILEDDisplayInfo>
-            {
-                null, new Nova.LCT.GigabitSystem.SupperDisplayConstruct.SimpleLEDDisplayInfo(new System.Collections.Generic.List<ScreenPortAddrInfo>())
-            };
+            screen.Display.LedInfoDic["COM4"] = new List<ILEDDisplayInfo> { null, new SimpleLEDDisplayInfo(new List<ScreenPortAddrInfo>()) };
             WriteTables(HDEnableMode.SCAN, false);
 
             Assert.True(screen.Sender().SendGamma(HDEnableMode.SCAN));
@@ -258,7 +257,7 @@ namespace GammaCoreProcess.Tests
             // No card to answer, and no port entry to read from.
             TestScreen empty = new TestScreen(false);
             Assert.False(new GammaReadFromScan(empty.Server, TestScreen.Port, empty.Entries, false, false, HDEnableMode.SCAN, GammaSource.CommonGamma).GetGammaTableFromHardware(out table));
-            Assert.False(new GammaReadFromScan(screen.Server, TestScreen.Port, new System.Collections.Generic.List<ScreenPortAddrInfo>(), false, false, HDEnableMode.SCAN, GammaSource.CommonGamma).GetGammaTableFromHardware(out table));
+            Assert.False(new GammaReadFromScan(screen.Server, TestScreen.Port, new List<ScreenPortAddrInfo>(), false, false, HDEnableMode.SCAN, GammaSource.CommonGamma).GetGammaTableFromHardware(out table));
             Assert.False(new GammaReadFromScan(screen.Server, TestScreen.Port, null, false, false, HDEnableMode.SCAN, GammaSource.CommonGamma).GetGammaTableFromHardware(out table));
         }
     }
