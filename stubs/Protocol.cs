@@ -1,6 +1,5 @@
-// Stand-in for the outside SDK's protocol layer (Nova.Equipment.Protocol.TGProtocol, LCT.DataManager,
-// LCT.Utils.Models): the request builders and reply parsers, the synchronous reads and the
-// receiving card's address map.
+// Stand-in for the outside SDK's data layer (LCT.DataManager, LCT.Utils.Models): the synchronous
+// reads, the receiving card's address map, and the card positions and table addresses they use.
 using System.Threading;
 using LCT.Utils.Models;
 using Nova.IO.Port;

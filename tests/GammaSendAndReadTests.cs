@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LCT.DataManager;
 using Nova.LCT.Common.Gamma;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.SupperDisplayConstruct;
 using Nova.LCT.Message.Client;
 using Nova.Message.Common;
 using Xunit;
+using AddressMap = LCT.DataManager.TGDataManager.AddressMappingScanner;
 
 namespace GammaCoreProcess.Tests
 {
@@ -64,12 +64,12 @@ namespace GammaCoreProcess.Tests
                 case HDEnableMode.HD10:
                     return Sender10BitAddrs;
                 case HDEnableMode.SCAN10:
-                    return new uint[] { TGDataManager.AddressMappingScanner.Scanner_Bit10GammaBase_R_Addr, TGDataManager.AddressMappingScanner.Scanner_Bit10GammaBase_G_Addr, TGDataManager.AddressMappingScanner.Scanner_Bit10GammaBase_B_Addr };
+                    return new uint[] { AddressMap.Scanner_Bit10GammaBase_R_Addr, AddressMap.Scanner_Bit10GammaBase_G_Addr, AddressMap.Scanner_Bit10GammaBase_B_Addr };
                 default:
                     return is22Bit
-                        ? new uint[] { TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_R_Addr, TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_G_Addr, TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_B_Addr,
-                            TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_REx_Addr, TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_GEx_Addr, TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_BEx_Addr }
-                        : new uint[] { TGDataManager.AddressMappingScanner.Scanner_GammaBase_R_Addr, TGDataManager.AddressMappingScanner.Scanner_GammaBase_G_Addr, TGDataManager.AddressMappingScanner.Scanner_GammaBase_B_Addr };
+                        ? new uint[] { AddressMap.Scanner_XbitOpenGammaBase_R_Addr, AddressMap.Scanner_XbitOpenGammaBase_G_Addr, AddressMap.Scanner_XbitOpenGammaBase_B_Addr,
+                            AddressMap.Scanner_XbitOpenGammaBase_REx_Addr, AddressMap.Scanner_XbitOpenGammaBase_GEx_Addr, AddressMap.Scanner_XbitOpenGammaBase_BEx_Addr }
+                        : new uint[] { AddressMap.Scanner_GammaBase_R_Addr, AddressMap.Scanner_GammaBase_G_Addr, AddressMap.Scanner_GammaBase_B_Addr };
             }
         }
 
@@ -213,7 +213,7 @@ namespace GammaCoreProcess.Tests
             Assert.False(new GammaSend(screen.Server, screen.Display, null).SendGamma(HDEnableMode.SCAN));
 
             Assert.DoesNotContain(screen.Server.Requests, r => r.PortAddr == 1);
-            Assert.Equal(new byte[512], secondEntryCard.Read(TGDataManager.AddressMappingScanner.Scanner_GammaBase_R_Addr, 512));
+            Assert.Equal(new byte[512], secondEntryCard.Read(AddressMap.Scanner_GammaBase_R_Addr, 512));
 
             // A table file that is not there fails its packing the same way.
             TestScreen full = new TestScreen();
@@ -247,7 +247,7 @@ namespace GammaCoreProcess.Tests
             Assert.False(new GammaReadFromScan(screen.Server, TestScreen.Port, screen.Entries, true, false, HDEnableMode.SCAN, GammaSource.CommonGamma).GetGammaTableFromHardware(out table));
             screen.Server.Alter = r =>
             {
-                if (r.RegAddr == TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_REx_Addr)
+                if (r.RegAddr == AddressMap.Scanner_XbitOpenGammaBase_REx_Addr)
                 {
                     ((PackageRequestReadData)r).Data = null;
                 }

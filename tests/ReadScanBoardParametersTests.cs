@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LCT.DataManager;
 using Nova.LCT.GigabitSystem.ChipDataClass.ChipRegisterFilter;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.ProtocolEnum;
@@ -9,6 +8,7 @@ using Nova.LCT.GigabitSystem.SupperDisplayConstruct;
 using Nova.LCT.Message.Client;
 using Nova.Message.Common;
 using Xunit;
+using AddressMap = LCT.DataManager.TGDataManager.AddressMappingScanner;
 
 namespace GammaCoreProcess.Tests
 {
@@ -33,11 +33,11 @@ namespace GammaCoreProcess.Tests
             return Enumerable.Range(0, length).Select(i => (byte)(i * seed + 1)).ToArray();
         }
 
-        /// <summary>Sends a read to a card of the first entry, answered to the reader's own handler.</summary>
-        private void SendRead(uint register, int length, string tag)
+        /// <summary>Sends a read to a receiving card, answered to the reader's own handler.</summary>
+        private void SendRead(uint register, int length, string tag, byte senderIndex = 0, byte portIndex = 0, ushort scanBoardIndex = 0)
         {
-            _screen.Server.SendRequestReadData(new PackageRequestReadData(TestScreen.Port, 254, 0, 1, 0, 0, (ushort)(register >> 16),
-                (ushort)register, 0, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, tag, length, null, _handler));
+            _screen.Server.SendRequestReadData(new PackageRequestReadData(TestScreen.Port, 254, senderIndex, 1, portIndex, scanBoardIndex,
+                (ushort)(register >> 16), (ushort)register, 0, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, tag, length, null, _handler));
         }
 
         private void Read(bool is22Bit = false, bool readTables = false)
@@ -47,9 +47,7 @@ namespace GammaCoreProcess.Tests
             reader.BeginReadScanBoardParamtersEvent += (sender, e) =>
             {
                 _handler = e.ReadOneScanBoardCompleteEvent;
-                _screen.Server.SendRequestReadData(new PackageRequestReadData(e.CommPort, 254, e.SenderIndex, 1, e.PortIndex,
-                    e.ScanBoardIndex, 0x0200, 0x0000, 0, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "ReadScanBoardParameters", 16,
-                    null, e.ReadOneScanBoardCompleteEvent));
+                SendRead(0x02000000, 16, "ReadScanBoardParameters", e.SenderIndex, e.PortIndex, e.ScanBoardIndex);
             };
             reader.CompleteScanBoardParamtersEvent += (sender, e) => _completions.Add(e);
             reader.ReadParamters();
@@ -62,10 +60,10 @@ namespace GammaCoreProcess.Tests
         {
             LCTServerStandIn.Card card = _screen.ScanBoards[0];
             card.Write(0x02000000, Parameters(ChipType.Chip_Common, 25, 14));
-            int red = is22Bit ? TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_R_Addr : TGDataManager.AddressMappingScanner.Scanner_GammaBase_R_Addr;
+            int red = is22Bit ? AddressMap.Scanner_XbitOpenGammaBase_R_Addr : AddressMap.Scanner_GammaBase_R_Addr;
             card.Write((uint)red, Pattern(512 * 3, 3));
             byte[] extend = Enumerable.Range(0, 512 * 3).Select(i => (byte)(i % 2 == 0 ? i % 64 : 0)).ToArray();
-            card.Write(TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_REx_Addr, extend);
+            card.Write(AddressMap.Scanner_XbitOpenGammaBase_REx_Addr, extend);
 
             Read(is22Bit, true);
 
@@ -140,7 +138,7 @@ namespace GammaCoreProcess.Tests
         {
             LCTServerStandIn.Card card = _screen.ScanBoards[0];
             card.Write(0x02000000, Parameters(ChipType.Chip_LS9929, decodeType: DecodeType.Decoder138, dataGroups: 3));
-            card.Write(TGDataManager.AddressMappingScanner.Scanner_GammaBase_R_Addr, Pattern(512, 9));
+            card.Write(AddressMap.Scanner_GammaBase_R_Addr, Pattern(512, 9));
             byte[] secondPm = Pattern(0x800, 11);
             card.Write(0x02200000, secondPm);
             Read(false, true);
@@ -175,10 +173,10 @@ namespace GammaCoreProcess.Tests
         {
             LCTServerStandIn.Card card = _screen.ScanBoards[0];
             card.Write(0x02000000, Parameters(ChipType.Chip_Common));
-            card.Write(TGDataManager.AddressMappingScanner.Scanner_GammaBase_R_Addr, Pattern(512 * 3, 3));
+            card.Write(AddressMap.Scanner_GammaBase_R_Addr, Pattern(512 * 3, 3));
             // Extended red has words of 64 and above; extended green is valid.
-            card.Write(TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_REx_Addr, Pattern(512, 1));
-            card.Write(TGDataManager.AddressMappingScanner.Scanner_XbitOpenGammaBase_GEx_Addr, new byte[] { 5, 0, 6, 0 });
+            card.Write(AddressMap.Scanner_XbitOpenGammaBase_REx_Addr, Pattern(512, 1));
+            card.Write(AddressMap.Scanner_XbitOpenGammaBase_GEx_Addr, new byte[] { 5, 0, 6, 0 });
             _screen.Server.Alter = r =>
             {
                 if (r.Tag == "ReadRedGammaTable")
