@@ -68,7 +68,7 @@ namespace GammaCoreProcess
             scanBoardProp.Enable22BitModel = xbit;
             // Only the single distribution model uses the new send way, which fixes the output
             // depth at 24 bits.
-            bool sendWay = (distrubuted == DistrubutedModel.Single) ? true : false;
+            bool sendWay = distrubuted == DistrubutedModel.Single;
             bool isGetGammaOK = GetGammaTableBase(out gammaArray, scanBoardProp, gammaValue, videoSource, sendWay, lumratio, lowgray_set, false, ChipEffectiveType.HighEffective);
             SystemLogCtrl.Error(string.Format("获取gamma表结束【{0}】", isGetGammaOK));
             return isGetGammaOK;
@@ -130,7 +130,7 @@ namespace GammaCoreProcess
         {
             ChipEffectiveType effectiveType = isLow ? ChipEffectiveType.LowEffective : ChipEffectiveType.HighEffective;
             // Gamma is stored as ten times its value, so a stored 28 gives 2.8.
-            float gammaTable = scanBoardProp.GammaValue / 10f;
+            float gamma = scanBoardProp.GammaValue / 10f;
             // The output depth is 18 with 22-bit mode on and 16 otherwise, and the core is called
             // with the old send way and an 8-bit source.
             int grayDepth = scanBoardProp.Enable22BitModel ? 18 : 16;
@@ -145,7 +145,7 @@ namespace GammaCoreProcess
             ReCalcGrayAndGammaMax(videoSource, scanBoardProp, out maxgamma, out grayDepthTransfor);
             videoSource = grayDepthTransfor;
 
-            bool isOK = GenerateGammaTable_Core(gammaTable, 8, grayDepth, videoSource, 1, low_GreySet, maxgamma, scanBoardProp.Enable22BitModel, effectiveType == ChipEffectiveType.LowEffective, false, lowPayValue, 0, out gammaArray);
+            bool isOK = GenerateGammaTable_Core(gamma, 8, grayDepth, videoSource, 1, low_GreySet, maxgamma, scanBoardProp.Enable22BitModel, effectiveType == ChipEffectiveType.LowEffective, false, lowPayValue, 0, out gammaArray);
             return isOK;
         }
 
@@ -187,34 +187,33 @@ namespace GammaCoreProcess
             // Picks the smallest bit depth whose range holds the max gamma value, e.g. 3000 falls
             // in 2048 to 4095 and gives 12. Values below 2048 give 11, and values above 65536 keep
             // the initial 12.
-            int tmpgammaMaxValue = maxGammaValue;
-            byte tmpGammaDepth = 12;
-            if (tmpgammaMaxValue < 2048)
+            byte grayScale = 12;
+            if (maxGammaValue < 2048)
             {
-                tmpGammaDepth = 11;
+                grayScale = 11;
             }
-            else if (tmpgammaMaxValue >= 2048 && tmpgammaMaxValue < 4096)
+            else if (maxGammaValue >= 2048 && maxGammaValue < 4096)
             {
-                tmpGammaDepth = 12;
+                grayScale = 12;
             }
-            else if (tmpgammaMaxValue >= 4096 && tmpgammaMaxValue < 8192)
+            else if (maxGammaValue >= 4096 && maxGammaValue < 8192)
             {
-                tmpGammaDepth = 13;
+                grayScale = 13;
             }
-            else if (tmpgammaMaxValue >= 8192 && tmpgammaMaxValue < 16384)
+            else if (maxGammaValue >= 8192 && maxGammaValue < 16384)
             {
-                tmpGammaDepth = 14;
+                grayScale = 14;
             }
-            else if (tmpgammaMaxValue >= 16384 && tmpgammaMaxValue < 32768)
+            else if (maxGammaValue >= 16384 && maxGammaValue < 32768)
             {
-                tmpGammaDepth = 15;
+                grayScale = 15;
             }
-            else if (tmpgammaMaxValue >= 32768 && tmpgammaMaxValue <= 65536)
+            else if (maxGammaValue >= 32768 && maxGammaValue <= 65536)
             {
-                tmpGammaDepth = 16;
+                grayScale = 16;
             }
-            SystemLogCtrl.Error(string.Format("gamma最大值【{0}】判断灰度级数【{1}】", maxGammaValue, tmpGammaDepth));
-            return tmpGammaDepth;
+            SystemLogCtrl.Error(string.Format("gamma最大值【{0}】判断灰度级数【{1}】", maxGammaValue, grayScale));
+            return grayScale;
         }
 
         //尊华芯片，2053的算法进行了修改支持18bit
