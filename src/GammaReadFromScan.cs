@@ -77,12 +77,7 @@ namespace GammaCoreProcess
                 SystemLogCtrl.Error(ex.Message);
             }
 
-            if (!ret)
-            {
-                return false;
-            }
-
-            return true;
+            return ret;
         }
 
         #region Private Method
@@ -244,8 +239,8 @@ namespace GammaCoreProcess
                 SystemLogCtrl.Error("GetScanBdPost >> screenPortAddrInfo Error!");
                 return false;
             }
-            scanBoardPosition.SenderIndex = (int)_screenPortAddrInfo[0].SenderIndex;
-            scanBoardPosition.PortIndex = (int)_screenPortAddrInfo[0].PortIndex;
+            scanBoardPosition.SenderIndex = _screenPortAddrInfo[0].SenderIndex;
+            scanBoardPosition.PortIndex = _screenPortAddrInfo[0].PortIndex;
             scanBoardPosition.ScanBdIndex = 0;
             return true;
         }
