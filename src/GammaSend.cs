@@ -151,14 +151,12 @@ namespace GammaCoreProcess
                 Dictionary<string, List<ScreenPortAddrInfo>> screenPortAddrDic =
                     GetAllScreenPortAddrDic(_physicalDisplayInfo);
                 logger.InfoFormat("开始发送gamma.源位深【{0}】;22bit开关【{1}】;gamma值【{2}】", hdMode.ToString(), _IsOpen22Bit, sendData);
-                int cnt = 0;
                 // Sender indexes that already got their per-sender tables, per port. HD12 and HD10
                 // tables go to a whole sending card, so a sender with several ports in the layout
                 // gets them once. The scan modes do not use this and resend for each entry.
                 Dictionary<string, List<int>> _revSendDic = new Dictionary<string, List<int>>();
                 foreach (var port in screenPortAddrDic.Keys)
                 {
-                    cnt++;
                     if (!_revSendDic.ContainsKey(port))
                     {
                         _revSendDic.Add(port, new List<int>());
@@ -409,15 +407,8 @@ namespace GammaCoreProcess
 
                 Dictionary<string, List<ScreenPortAddrInfo>> screenPortAddrDic =
                     GetAllScreenPortAddrDic(_physicalDisplayInfo);
-                int cnt = 0;
-                Dictionary<string, List<int>> _revSendDic = new Dictionary<string, List<int>>();
                 foreach (var port in screenPortAddrDic.Keys)
                 {
-                    cnt++;
-                    if (!_revSendDic.ContainsKey(port))
-                    {
-                        _revSendDic.Add(port, new List<int>());
-                    }
                     for (int i = 0; i < screenPortAddrDic[port].Count; i++)
                     {
                         if (!sendGammaOK)
@@ -485,15 +476,8 @@ namespace GammaCoreProcess
 
                 Dictionary<string, List<ScreenPortAddrInfo>> screenPortAddrDic =
                     GetAllScreenPortAddrDic(_physicalDisplayInfo);
-                int cnt = 0;
-                Dictionary<string, List<int>> _revSendDic = new Dictionary<string, List<int>>();
                 foreach (var port in screenPortAddrDic.Keys)
                 {
-                    cnt++;
-                    if (!_revSendDic.ContainsKey(port))
-                    {
-                        _revSendDic.Add(port, new List<int>());
-                    }
                     for (int i = 0; i < screenPortAddrDic[port].Count; i++)
                     {
                         if (!sendGammaOK)
@@ -546,7 +530,6 @@ namespace GammaCoreProcess
             Dictionary<string, List<ScreenPortAddrInfo>> screenPortAddrDic =
                 new Dictionary<string, List<ScreenPortAddrInfo>>();
             List<ScreenPortAddrInfo> portAddrInfoList = null;
-            int cnt = 0;
             if (physicalDisplayInfo == null)
             {
                 return screenPortAddrDic;
@@ -554,8 +537,7 @@ namespace GammaCoreProcess
 
             foreach (var port in physicalDisplayInfo.LedInfoDic.Keys)
             {
-                if (physicalDisplayInfo.LedInfoDic[port] != null &&
-                    physicalDisplayInfo.LedInfoDic[port].Count >= 0)
+                if (physicalDisplayInfo.LedInfoDic[port] != null)
                 {
                     screenPortAddrDic.Add(port, new List<ScreenPortAddrInfo>());
                     for (int i = 0; i < physicalDisplayInfo.LedInfoDic[port].Count; i++)
@@ -565,10 +547,7 @@ namespace GammaCoreProcess
                             physicalDisplayInfo.LedInfoDic[port][i].GetScreenPortAddrInfo(out portAddrInfoList);
                             if (portAddrInfoList != null && portAddrInfoList.Count != 0)
                             {
-                                cnt = screenPortAddrDic[port].Count;
-                                // Inserting at the current count appends, so the addresses of each
-                                // screen follow those of the one before.
-                                screenPortAddrDic[port].InsertRange(cnt, portAddrInfoList);
+                                screenPortAddrDic[port].AddRange(portAddrInfoList);
                             }
                         }
                     }
@@ -634,7 +613,7 @@ namespace GammaCoreProcess
         /// so the log lines can be told apart. The blue and green variants below follow the same
         /// pattern.
         /// </summary>
-        private void Send10BitRedGamma(string protName, byte senderIndex, string fileName,
+        private void Send10BitRedGamma(string portName, byte senderIndex, string fileName,
             BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler CompleteRequestEvent,
             string TAG = "")
         {
@@ -643,13 +622,13 @@ namespace GammaCoreProcess
                 TAG = "Send10BitRedGamma";
             }
             PackageRequestWriteFile packageRequestWriteFile =
-                TGProtocolParser.SetSender_Red10GammaTable(protName, senderIndex,
+                TGProtocolParser.SetSender_Red10GammaTable(portName, senderIndex,
                     CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, TAG, false, fileName, 0, beginRequestEvent,
                     CompleteRequestEvent);
             _serverProxy.SendRequestWriteFile(packageRequestWriteFile);
         }
 
-        private void Send10BitGreenGamma(string protName, byte senderIndex, string fileName,
+        private void Send10BitGreenGamma(string portName, byte senderIndex, string fileName,
             BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler CompleteRequestEvent,
             string TAG = "")
         {
@@ -658,13 +637,13 @@ namespace GammaCoreProcess
                 TAG = "Send10BitGreenGamma";
             }
             PackageRequestWriteFile packageRequestWriteFile =
-                TGProtocolParser.SetSender_Green10GammaTable(protName, senderIndex,
+                TGProtocolParser.SetSender_Green10GammaTable(portName, senderIndex,
                     CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, TAG, false, fileName, 0, beginRequestEvent,
                     CompleteRequestEvent);
             _serverProxy.SendRequestWriteFile(packageRequestWriteFile);
         }
 
-        private void Send10BitBlueGamma(string protName, byte senderIndex, string fileName,
+        private void Send10BitBlueGamma(string portName, byte senderIndex, string fileName,
             BeginPackageRequestEventHandler beginRequestEvent, CompletePackageRequestEventHandler CompleteRequestEvent,
             string TAG = "")
         {
@@ -673,7 +652,7 @@ namespace GammaCoreProcess
                 TAG = "Send10BitBlueGamma";
             }
             PackageRequestWriteFile packageRequestWriteFile =
-                TGProtocolParser.SetSender_Blue10GammaTable(protName, senderIndex,
+                TGProtocolParser.SetSender_Blue10GammaTable(portName, senderIndex,
                     CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, TAG, false, fileName, 0, beginRequestEvent,
                     CompleteRequestEvent);
             _serverProxy.SendRequestWriteFile(packageRequestWriteFile);
