@@ -113,7 +113,7 @@ namespace GammaCoreProcess
             }
         }
 
-        private void ReadScanBoardGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
+        private void ReadScanBoardRedGamma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
         {
             // Each table read downloads into a new temp file named with a Guid, so reads running
             // at the same time never share a path.
@@ -123,7 +123,7 @@ namespace GammaCoreProcess
             _serverProxy.SendRequestReadFile(tempRequest);
         }
 
-        private void ReadScanBoardGreenGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
+        private void ReadScanBoardGreenGamma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
         {
             PackageRequestReadFile tempRequest = TGProtocolParser.ReadGreenGammaTable(_portName, senderAddr, portAddr, scanBoardAddr,
                 CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "ReadGreenGammaTable", ConstValue.TEMP_FOLDER + Guid.NewGuid(), null,
@@ -131,7 +131,7 @@ namespace GammaCoreProcess
             _serverProxy.SendRequestReadFile(tempRequest);
         }
 
-        private void ReadScanBoardBlueGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
+        private void ReadScanBoardBlueGamma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
         {
             PackageRequestReadFile tempRequest = TGProtocolParser.ReadBlueGammaTable(_portName, senderAddr, portAddr, scanBoardAddr,
                 CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "ReadBlueGammaTable", ConstValue.TEMP_FOLDER + Guid.NewGuid(), null, 
@@ -139,7 +139,7 @@ namespace GammaCoreProcess
             _serverProxy.SendRequestReadFile(tempRequest);
         }
 
-        private void ReadExtendRedGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
+        private void ReadExtendRedGamma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
         {
             PackageRequestReadFile tempRequest = TGProtocolParser.ReadExtendRedGammaTable(_portName, senderAddr, portAddr, scanBoardAddr,
                 CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "ReadExtendRedGammaTable", ConstValue.TEMP_FOLDER + Guid.NewGuid(), null, 
@@ -147,7 +147,7 @@ namespace GammaCoreProcess
             _serverProxy.SendRequestReadFile(tempRequest);
         }
 
-        private void ReadExtendGreenGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
+        private void ReadExtendGreenGamma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
         {
             PackageRequestReadFile tempRequest = TGProtocolParser.ReadExtendGreenGammaTable(_portName, senderAddr, portAddr, scanBoardAddr,
                 CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "ReadExtendGreenGammaTable", ConstValue.TEMP_FOLDER + Guid.NewGuid(), null, 
@@ -155,7 +155,7 @@ namespace GammaCoreProcess
             _serverProxy.SendRequestReadFile(tempRequest);
         }
 
-        private void ReadExtendBlueGarmma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
+        private void ReadExtendBlueGamma(byte senderAddr, byte portAddr, UInt16 scanBoardAddr, bool is22bit)
         {
             PackageRequestReadFile tempRequest = TGProtocolParser.ReadExtendBlueGammaTable(_portName, senderAddr, portAddr, scanBoardAddr,
                 CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "ReadExtendBlueGammaTable", ConstValue.TEMP_FOLDER + Guid.NewGuid(), null, 
@@ -174,7 +174,7 @@ namespace GammaCoreProcess
 			  PackageRequestReadData request = TGProtocolParser.ReadScanner_DMPM(
                 _portName, senderAddr, portAddr, scanBdAddr,
                 CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
-                STR_TAG_ReadScannerParametersSc9960Special, (int)0x800,
+                STR_TAG_ReadScannerParametersSc9960Special, 0x800,
                 null, ReadOneScanBoardParamtersComplete);
 
             _serverProxy.SendRequestReadData(request);
@@ -232,7 +232,7 @@ namespace GammaCoreProcess
 
                     // The next colour is requested even when the file was missing or unreadable,
                     // so the chain always reaches blue.
-                    ReadScanBoardGreenGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                    ReadScanBoardGreenGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                 }
                 else if (e.Request.Tag == "ReadGreenGammaTable")
                 {
@@ -261,7 +261,7 @@ namespace GammaCoreProcess
                         }
                     }
 
-                    ReadScanBoardBlueGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                    ReadScanBoardBlueGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                 }
                 else if (e.Request.Tag == "ReadBlueGammaTable")
                 {
@@ -299,7 +299,7 @@ namespace GammaCoreProcess
                 {
                     byte[] data = null;
                     int packagesRecv = 0;
-                    if (TGProtocolParser.ParseScanner_DMSecond((PackageRequestReadData)e.Request, out data, out packagesRecv) == true)
+                    if (TGProtocolParser.ParseScanner_DMSecond((PackageRequestReadData)e.Request, out data, out packagesRecv))
                     {
                         if (_scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9918)
                         {
@@ -337,9 +337,9 @@ namespace GammaCoreProcess
                         // and then stops without raising any event. The standard chain runs red,
                         // green, blue and raises the completion event after blue. Completion can
                         // therefore be reported before the extended tables arrive.
-                        ReadExtendRedGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadExtendRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
 
-                        ReadScanBoardGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadScanBoardRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                         // Returns so that no completion event is raised until the standard blue
                         // table has been read.
                         return;
@@ -355,7 +355,7 @@ namespace GammaCoreProcess
                     byte[] data = null;
                     int packagesRecv = 0;
 
-                    if (TGProtocolParser.ParseScanner_DMPM((PackageRequestReadData)e.Request, out data, out packagesRecv) == true)
+                    if (TGProtocolParser.ParseScanner_DMPM((PackageRequestReadData)e.Request, out data, out packagesRecv))
                     {
                         // PmData is filled only when parsing succeeds. The gamma or completion
                         // step below runs either way.
@@ -364,9 +364,9 @@ namespace GammaCoreProcess
 
                     if (_IsNeedReadGammaTable)
                     {
-                        ReadExtendRedGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadExtendRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
 
-                        ReadScanBoardGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadScanBoardRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                         return;
                     }
                     else
@@ -377,7 +377,7 @@ namespace GammaCoreProcess
                 } 
                 else if (e.Request.Tag == this.STR_TAG_ISpecialRegister)
                 {
-                    byte[] data = ((e.Request as PackageRequestReadData)).Data;
+                    byte[] data = (e.Request as PackageRequestReadData).Data;
                     // The data is applied only if the chip object supports the special register
                     // group. Otherwise the bytes are ignored and the flow continues.
                     if (_scanBdProperty.ChipPropey is ISpecialGroupRegistor)
@@ -387,9 +387,9 @@ namespace GammaCoreProcess
 
                     if (_IsNeedReadGammaTable)
                     {
-                        ReadExtendRedGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadExtendRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
 
-                        ReadScanBoardGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadScanBoardRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                         return;
                     }
                     else
@@ -400,10 +400,10 @@ namespace GammaCoreProcess
                 }
                 else if (e.Request.Tag == this.STR_TAG_ILSChipParamRegister)
                 {
-                    byte[] data = ((e.Request as PackageRequestReadData)).Data;
+                    byte[] data = (e.Request as PackageRequestReadData).Data;
                     // Decoding needs the module's decode type. RefreshScanBoardProperty may
                     // replace the property object, which is why it is passed by ref.
-                    if (_scanBdProperty.ChipPropey != null && _scanBdProperty.ChipPropey is ILSChipParamRegistor)
+                    if (_scanBdProperty.ChipPropey is ILSChipParamRegistor)
                     {
                         (_scanBdProperty.ChipPropey as ILSChipParamRegistor).FromLSChipPMDataBytes(data, _scanBdProperty.StandardLedModuleProp.DecType);
                         (_scanBdProperty.ChipPropey as ILSChipParamRegistor).RefreshScanBoardProperty(ref _scanBdProperty);
@@ -411,9 +411,9 @@ namespace GammaCoreProcess
 
                     if (_IsNeedReadGammaTable)
                     {
-                        ReadExtendRedGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadExtendRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
 
-                        ReadScanBoardGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                        ReadScanBoardRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                         return;
                     }
                     else
@@ -452,7 +452,7 @@ namespace GammaCoreProcess
                         }
                     }
 
-                    ReadExtendGreenGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                    ReadExtendGreenGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                 }
                 else if (e.Request.Tag == "ReadExtendGreenGammaTable")
                 {
@@ -480,7 +480,7 @@ namespace GammaCoreProcess
                         }
                     }
 
-                    ReadExtendBlueGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                    ReadExtendBlueGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                 }
                 else if (e.Request.Tag == "ReadExtendBlueGammaTable")
                 {
@@ -534,7 +534,7 @@ namespace GammaCoreProcess
                     {
                         ReadScanner_PM9960(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr);
                     }
-                    else if (_scanBdProperty.ChipPropey != null && _scanBdProperty.ChipPropey is ILSChipParamRegistor)
+                    else if (_scanBdProperty.ChipPropey is ILSChipParamRegistor)
                     {
                         var dataLen = (_scanBdProperty.ChipPropey as ILSChipParamRegistor).ReadPMDataLen;
                         var regAddr = (_scanBdProperty.ChipPropey as ILSChipParamRegistor).ReadPMDataRegisterAddr;
@@ -546,7 +546,7 @@ namespace GammaCoreProcess
                             e.Request.DesAddr,
                             (byte)1,
                             e.Request.PortAddr,
-                            (ushort)e.Request.ScanBoardAddr,
+                            e.Request.ScanBoardAddr,
                             (ushort)((regAddr >> 16) & 0xffff),
                             (ushort)(regAddr & 0xffff),
                             (byte)0,
@@ -561,9 +561,9 @@ namespace GammaCoreProcess
                     {
                         if (_IsNeedReadGammaTable)
                         {
-                            ReadExtendRedGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                            ReadExtendRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
 
-                            ReadScanBoardGarmma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
+                            ReadScanBoardRedGamma(e.Request.DesAddr, e.Request.PortAddr, e.Request.ScanBoardAddr, _IsOpen22Bit);
                             return;
                         }
                         else
@@ -614,68 +614,67 @@ namespace GammaCoreProcess
 
         /// <summary>
         /// Works on a clone of the chip data and copies the result back only at the end. Any
-        /// exception is swallowed, leaving the property's chip data unchanged. The ref parameter
-        /// hides the field of the same name.
+        /// exception is swallowed, leaving the property's chip data unchanged.
         /// </summary>
-        private void SaveLS99XXChipConfig(ref ScanBoardProperty _scanBdProperty)
+        private void SaveLS99XXChipConfig(ref ScanBoardProperty scanBdProperty)
         {
-            if (_scanBdProperty == null)
+            if (scanBdProperty == null)
                 return;
             try
             {
-                if (_scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9929)
+                if (scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9929)
                 {
                     LS9929SpecialParamterCaculate specialParCalc = new LS9929SpecialParamterCaculate();
-                    specialParCalc.ls9929Data = (LS9929Data)_scanBdProperty.LS9929Data.Clone();
-                    DecodeType decodeType = _scanBdProperty.StandardLedModuleProp.DecType;
+                    specialParCalc.ls9929Data = (LS9929Data)scanBdProperty.LS9929Data.Clone();
+                    DecodeType decodeType = scanBdProperty.StandardLedModuleProp.DecType;
                     specialParCalc.ReadParamaters(false, decodeType);
-                    specialParCalc.UpdateNovaPortPhase(_scanBdProperty.PhysicalDataGroupNum);
+                    specialParCalc.UpdateNovaPortPhase(scanBdProperty.PhysicalDataGroupNum);
                     specialParCalc.Initailize(false);
                     specialParCalc.UpdateParamaters(true);
 
                     // The red gamma table is the one copied into the chip data's table, for every
                     // LS chip handled here.
-                    Array.Copy(_scanBdProperty.RedGammaTable, specialParCalc.ls9929Data.GameTable, _scanBdProperty.RedGammaTable.Length);
-                    specialParCalc.ls9929Data.CopyTo(_scanBdProperty.LS9929Data);
+                    Array.Copy(scanBdProperty.RedGammaTable, specialParCalc.ls9929Data.GameTable, scanBdProperty.RedGammaTable.Length);
+                    specialParCalc.ls9929Data.CopyTo(scanBdProperty.LS9929Data);
                 }
-                else if (_scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9935)
+                else if (scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9935)
                 {
                     LS9935SpecialParamterCaculate specialParCalc = new LS9935SpecialParamterCaculate();
-                    specialParCalc.ls9935Data = (LS9935Data)_scanBdProperty.LS9935Data.Clone();
-                    DecodeType decodeType = _scanBdProperty.StandardLedModuleProp.DecType;
+                    specialParCalc.ls9935Data = (LS9935Data)scanBdProperty.LS9935Data.Clone();
+                    DecodeType decodeType = scanBdProperty.StandardLedModuleProp.DecType;
                     specialParCalc.ReadParamaters(false, decodeType);
-                    specialParCalc.UpdateNovaPortPhase(_scanBdProperty.PhysicalDataGroupNum);
+                    specialParCalc.UpdateNovaPortPhase(scanBdProperty.PhysicalDataGroupNum);
                     specialParCalc.Initailize(false);
                     specialParCalc.UpdateParamaters(true);
 
-                    Array.Copy(_scanBdProperty.RedGammaTable, specialParCalc.ls9935Data.GameTable, _scanBdProperty.RedGammaTable.Length);
-                    specialParCalc.ls9935Data.CopyTo(_scanBdProperty.LS9935Data);
+                    Array.Copy(scanBdProperty.RedGammaTable, specialParCalc.ls9935Data.GameTable, scanBdProperty.RedGammaTable.Length);
+                    specialParCalc.ls9935Data.CopyTo(scanBdProperty.LS9935Data);
                 }
-                else if (_scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9926)
+                else if (scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9926)
                 {
                     LS9926SpecialParamterCaculate specialParCalc = new LS9926SpecialParamterCaculate();
-                    specialParCalc.ls9926Data = (LS9926Data)_scanBdProperty.LS9926Data.Clone();
-                    DecodeType decodeType = _scanBdProperty.StandardLedModuleProp.DecType;
+                    specialParCalc.ls9926Data = (LS9926Data)scanBdProperty.LS9926Data.Clone();
+                    DecodeType decodeType = scanBdProperty.StandardLedModuleProp.DecType;
                     specialParCalc.ReadParamaters(false, decodeType);
-                    specialParCalc.UpdateNovaPortPhase(_scanBdProperty.PhysicalDataGroupNum);
+                    specialParCalc.UpdateNovaPortPhase(scanBdProperty.PhysicalDataGroupNum);
                     specialParCalc.Initailize(false);
                     specialParCalc.UpdateParamaters(true);
 
-                    Array.Copy(_scanBdProperty.RedGammaTable, specialParCalc.ls9926Data.GameTable, _scanBdProperty.RedGammaTable.Length);
-                    specialParCalc.ls9926Data.CopyTo(_scanBdProperty.LS9926Data);
+                    Array.Copy(scanBdProperty.RedGammaTable, specialParCalc.ls9926Data.GameTable, scanBdProperty.RedGammaTable.Length);
+                    specialParCalc.ls9926Data.CopyTo(scanBdProperty.LS9926Data);
                 }
-                else if (_scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9930)
+                else if (scanBdProperty.StandardLedModuleProp.DriverChipType == ChipType.Chip_LS9930)
                 {
                     LS9930SpecialParamterCaculate specialParCalc = new LS9930SpecialParamterCaculate();
-                    specialParCalc.ls9930Data = (LS9930Data)_scanBdProperty.LS9930Data.Clone();
-                    DecodeType decodeType = _scanBdProperty.StandardLedModuleProp.DecType;
+                    specialParCalc.ls9930Data = (LS9930Data)scanBdProperty.LS9930Data.Clone();
+                    DecodeType decodeType = scanBdProperty.StandardLedModuleProp.DecType;
                     specialParCalc.ReadParamaters(false, decodeType);
-                    specialParCalc.UpdateNovaPortPhase(_scanBdProperty.PhysicalDataGroupNum);
+                    specialParCalc.UpdateNovaPortPhase(scanBdProperty.PhysicalDataGroupNum);
                     specialParCalc.Initailize(false);
                     specialParCalc.UpdateParamaters(true);
 
-                    Array.Copy(_scanBdProperty.RedGammaTable, specialParCalc.ls9930Data.GameTable, _scanBdProperty.RedGammaTable.Length);
-                    specialParCalc.ls9930Data.CopyTo(_scanBdProperty.LS9930Data);
+                    Array.Copy(scanBdProperty.RedGammaTable, specialParCalc.ls9930Data.GameTable, scanBdProperty.RedGammaTable.Length);
+                    specialParCalc.ls9930Data.CopyTo(scanBdProperty.LS9930Data);
                 }
             }
             catch (Exception)
