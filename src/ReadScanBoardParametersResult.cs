@@ -1,8 +1,7 @@
 namespace GammaCoreProcess
 {
     /// <summary>
-    /// Handler raised when the read ends; the outcome arrives as a ReadScanBoardParametersResult in
-    /// the args.
+    /// Handler raised when the read ends; the outcome arrives as IsReadSuccess in the args.
     /// </summary>
     public delegate void CompleteReadSBParametersEventHandler(object sender, ReadScanBoardParametersCompleteArgs e);
     /// <summary>
