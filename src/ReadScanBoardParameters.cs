@@ -224,9 +224,8 @@ namespace GammaCoreProcess
                             // exception leaves it on disk.
                             File.Delete(localFilePath);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
                         }
                     }
 
@@ -255,9 +254,8 @@ namespace GammaCoreProcess
                             }
                             File.Delete(localFilePath);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
                         }
                     }
 
@@ -284,9 +282,8 @@ namespace GammaCoreProcess
                             }
                             File.Delete(localFilePath);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
                         }
                     }
 
@@ -446,9 +443,8 @@ namespace GammaCoreProcess
                             }
                             File.Delete(localFilePath);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
                         }
                     }
 
@@ -474,9 +470,8 @@ namespace GammaCoreProcess
                             }
                             File.Delete(localFilePath);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
                         }
                     }
 
@@ -502,9 +497,8 @@ namespace GammaCoreProcess
                             }
                             File.Delete(localFilePath);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            ex.ToString();
                         }
                     }
                 }
