@@ -137,7 +137,7 @@ namespace GammaCoreProcess
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                 {
                     logger.WarnFormat("发送gamma.服务不存在");
                     return false;
@@ -154,12 +154,12 @@ namespace GammaCoreProcess
                 // Sender indexes that already got their per-sender tables, per port. HD12 and HD10
                 // tables go to a whole sending card, so a sender with several ports in the layout
                 // gets them once. The scan modes do not use this and resend for each entry.
-                Dictionary<string, List<int>> _revSendDic = new Dictionary<string, List<int>>();
+                Dictionary<string, List<int>> sentSenderDic = new Dictionary<string, List<int>>();
                 foreach (var port in screenPortAddrDic.Keys)
                 {
-                    if (!_revSendDic.ContainsKey(port))
+                    if (!sentSenderDic.ContainsKey(port))
                     {
-                        _revSendDic.Add(port, new List<int>());
+                        sentSenderDic.Add(port, new List<int>());
                     }
                     for (int i = 0; i < screenPortAddrDic[port].Count; i++)
                     {
@@ -187,9 +187,9 @@ namespace GammaCoreProcess
                                     // slave index that equals a master index on the same port
                                     // therefore gets its tables only once, whichever is reached
                                     // first.
-                                    if (!_revSendDic[port].Contains(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex))
+                                    if (!sentSenderDic[port].Contains(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex))
                                     {
-                                        _revSendDic[port].Add(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex);
+                                        sentSenderDic[port].Add(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex);
                                         Send12BitRedGamma(port,
                                             _redundancyInfoDicDic[port][addStr].SlaveSenderIndex,
                                             ConstValue.TEMP_12BITGAMMA_FILE, BeginRequest, CompleteRequest);
@@ -209,9 +209,9 @@ namespace GammaCoreProcess
                                 }
                                 else if (hdMode == HDEnableMode.HD10)
                                 {
-                                    if (!_revSendDic[port].Contains(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex))
+                                    if (!sentSenderDic[port].Contains(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex))
                                     {
-                                        _revSendDic[port].Add(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex);
+                                        sentSenderDic[port].Add(_redundancyInfoDicDic[port][addStr].SlaveSenderIndex);
                                         Send10BitRedGamma(port,
                                             _redundancyInfoDicDic[port][addStr].SlaveSenderIndex,
                                             ConstValue.TEMP_10BITGAMMA_FILE, BeginRequest, CompleteRequest);
@@ -284,9 +284,9 @@ namespace GammaCoreProcess
                         logger.InfoFormat("发送gamma.主网口【{0}】源位深【{1}】;", port, hdMode.ToString());
                         if (hdMode == HDEnableMode.HD12)
                         {
-                            if (!_revSendDic[port].Contains(screenPortAddrDic[port][i].SenderIndex))
+                            if (!sentSenderDic[port].Contains(screenPortAddrDic[port][i].SenderIndex))
                             {
-                                _revSendDic[port].Add(screenPortAddrDic[port][i].SenderIndex);
+                                sentSenderDic[port].Add(screenPortAddrDic[port][i].SenderIndex);
                                 Send12BitRedGamma(port, screenPortAddrDic[port][i].SenderIndex,
                                     ConstValue.TEMP_12BITGAMMA_FILE, BeginRequest, CompleteRequest);
                                 Send12BitGreenGamma(port, screenPortAddrDic[port][i].SenderIndex,
@@ -302,9 +302,9 @@ namespace GammaCoreProcess
                         }
                         else if (hdMode == HDEnableMode.HD10)
                         {
-                            if (!_revSendDic[port].Contains(screenPortAddrDic[port][i].SenderIndex))
+                            if (!sentSenderDic[port].Contains(screenPortAddrDic[port][i].SenderIndex))
                             {
-                                _revSendDic[port].Add(screenPortAddrDic[port][i].SenderIndex);
+                                sentSenderDic[port].Add(screenPortAddrDic[port][i].SenderIndex);
                                 Send10BitRedGamma(port, screenPortAddrDic[port][i].SenderIndex,
                                     ConstValue.TEMP_10BITGAMMA_FILE, BeginRequest, CompleteRequest);
                                 Send10BitGreenGamma(port, screenPortAddrDic[port][i].SenderIndex,
@@ -369,7 +369,7 @@ namespace GammaCoreProcess
         /// <summary>
         /// The server counts as present only when the proxy exists and lists at least one device.
         /// </summary>
-        private bool DetectSeverWhenSetInfo()
+        private bool DetectServerWhenSetInfo()
         {
             if (_serverProxy == null)
             {
@@ -393,7 +393,7 @@ namespace GammaCoreProcess
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                 {
                     logger.WarnFormat("低灰斜率系数下发.服务不存在");
                     return false;
@@ -462,7 +462,7 @@ namespace GammaCoreProcess
         {
             try
             {
-                if (!DetectSeverWhenSetInfo())
+                if (!DetectServerWhenSetInfo())
                 {
                     logger.WarnFormat("发送Gamma值.服务不存在");
                     return false;
